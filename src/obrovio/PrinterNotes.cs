@@ -1,0 +1,9 @@
+/*
+ * Declares PrinterNotes, an internal class with no members and no behavior.
+ */
+namespace obrovio
+{
+    class PrinterNotes
+    {
+    }
+}
