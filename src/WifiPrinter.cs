@@ -1240,7 +1240,7 @@ string f = "DENSITY " + density + "\r\n";
 
             string responses = "";
 
-            string printercommand = "~!T";
+            string printercommand = "~!A";
 
 
             byte[] sByte = System.Text.Encoding.ASCII.GetBytes(printercommand);
@@ -1303,7 +1303,7 @@ string f = "DENSITY " + density + "\r\n";
 
             string responses = "";
 
-            string printercommand = "~!T";
+            string printercommand = "~!A";
 
 
             byte[] sByte = System.Text.Encoding.ASCII.GetBytes(printercommand);

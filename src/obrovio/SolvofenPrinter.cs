@@ -727,8 +727,9 @@ namespace obrovio
             return status_byte;
         }
         /// <summary>
-        /// Sends the same status sequence but reads with the full receive_thread loop, then after
-        /// 500 ms inspects readBuf directly instead of conver_to_string. Only a six-byte frame with
+        /// Sends ESC ! S (0x1b 0x21 0x53), whose reply is the status frame, and reads it with the
+        /// full receive_thread loop, then after 500 ms inspects readBuf directly instead of
+        /// conver_to_string. Only a six-byte frame with
         /// 0x02 at index 0 and 0x03 at index 5 is decoded. Otherwise, or when no pattern matches,
         /// the previous status_string comes back unchanged.
         /// </summary>
@@ -738,7 +739,7 @@ namespace obrovio
             {
                 return "-1";
             }
-            byte[] note = { 0x1b, 0x21, 0x3f };
+            byte[] note = { 0x1b, 0x21, 0x53 };
             sendcommand(note);
             Thread thread = new Thread(receive_thread);
             thread.Start();
@@ -875,7 +876,7 @@ namespace obrovio
             {
                 return "-1";
             }
-            byte[] note = { 0x1b, 0x21, 0x3f };
+            byte[] note = { 0x1b, 0x21, 0x53 };
             sendcommand(note);
             Thread thread = new Thread(receive_thread);
             thread.Start();
