@@ -124,7 +124,7 @@ namespace PrinterStub
         }
 
         /// <summary>Acts on every whole command at the start of pending, removes them and returns the replies.</summary>
-        internal byte[] Consume(List<byte> pending)
+        private byte[] Consume(List<byte> pending)
         {
             byte[] data = pending.ToArray();
             var replies = new MemoryStream();
@@ -255,7 +255,7 @@ namespace PrinterStub
                     output.WriteLine("=== form feed ===");
                     mileage += height;
                     break;
-                case "SET" when fields.Length == 1 && Regex.IsMatch(args, "^TEAR (ON|OFF)$", RegexOptions.IgnoreCase):
+                case "SET" when Regex.IsMatch(args, "^TEAR (ON|OFF)$", RegexOptions.IgnoreCase):
                     tear = args.EndsWith("ON", StringComparison.OrdinalIgnoreCase);
                     break;
                 case "OUT" when args == "_SERIAL$":
