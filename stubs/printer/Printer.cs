@@ -86,7 +86,7 @@ namespace PrinterStub
                 {
                     client = listener.AcceptSocket();
                 }
-                catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+                catch (Exception e) when (e is SocketException || e is ObjectDisposedException || e is InvalidOperationException)
                 {
                     return;
                 }
