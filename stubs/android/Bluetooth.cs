@@ -46,7 +46,7 @@ namespace Android.Bluetooth
             Address = address;
         }
 
-        public string Address { get; }
+        internal string Address { get; }
 
         public BluetoothSocket CreateRfcommSocketToServiceRecord(Java.Util.UUID uuid)
         {

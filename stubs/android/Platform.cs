@@ -35,7 +35,7 @@ namespace Java.IO
     {
         public File(string path)
         {
-            AbsolutePath = System.IO.Path.GetFullPath(path);
+            AbsolutePath = path;
         }
 
         public string AbsolutePath { get; }

@@ -165,7 +165,6 @@ namespace PrinterStub
                 Query(data[position + 2], replies);
                 return 3;
             }
-            int end = Array.IndexOf(data, (byte)'\n', position);
             string head = Encoding.Latin1.GetString(data, position, Math.Min(left, 512));
             Match download = Regex.Match(head, "^DOWNLOAD F,\"([^\"]*)\",(\\d+),");
             if (download.Success)
@@ -180,6 +179,7 @@ namespace PrinterStub
                 output.WriteLine("stored " + file + " (" + length + " bytes)");
                 return download.Length + length;
             }
+            int end = Array.IndexOf(data, (byte)'\n', position);
             if (end < 0)
             {
                 return 0;
