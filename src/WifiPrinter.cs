@@ -54,6 +54,8 @@ using System.Net.Sockets;
         {
 
             ipe   = new IPEndPoint(IPAddress.Parse(ipaddress), port);
+            // The socket of an earlier openport, connected or not, is closed before it is replaced.
+            tempSocket?.Close();
             tempSocket = new Socket(ipe.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             tempSocket.BeginConnect(ipe, null, null).AsyncWaitHandle.WaitOne(2000, false);
 
@@ -89,6 +91,7 @@ using System.Net.Sockets;
         {
 
             ipe = new IPEndPoint(IPAddress.Parse(ipaddress), port);
+            tempSocket?.Close();
             tempSocket = new Socket(ipe.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
             tempSocket.BeginConnect(ipe, null, null);
 
@@ -758,6 +761,12 @@ string f = "DENSITY " + density + "\r\n";
                             }
 
                         }
+                        else
+                        {
+                            // A zero-byte read means the printer closed the connection: what came before
+                            // it is the reply, and no reply at all is a failure.
+                            return (responses == "" ? "-1" : responses);
+                        }
 
                     }
 
@@ -824,6 +833,10 @@ string f = "DENSITY " + density + "\r\n";
                             }
 
                         }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
+                        }
 
                     }
 
@@ -886,6 +899,10 @@ string f = "DENSITY " + density + "\r\n";
                                 break;
                             }
 
+                        }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
                         }
 
                     }
@@ -951,6 +968,10 @@ string f = "DENSITY " + density + "\r\n";
                             }
 
                         }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
+                        }
 
                     }
 
@@ -1015,6 +1036,10 @@ string f = "DENSITY " + density + "\r\n";
                             }
 
                         }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
+                        }
 
                     }
 
@@ -1078,6 +1103,10 @@ string f = "DENSITY " + density + "\r\n";
                             }
 
                         }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
+                        }
 
                     }
 
@@ -1138,6 +1167,10 @@ string f = "DENSITY " + density + "\r\n";
                                 break;
                             }
 
+                        }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
                         }
 
                     }
@@ -1202,6 +1235,10 @@ string f = "DENSITY " + density + "\r\n";
                                 break;
                             }
 
+                        }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
                         }
 
                     }
@@ -1268,6 +1305,10 @@ string f = "DENSITY " + density + "\r\n";
                             }
 
                         }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
+                        }
 
                     }
 
@@ -1330,6 +1371,10 @@ string f = "DENSITY " + density + "\r\n";
                                 break;
                             }
 
+                        }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
                         }
 
                     }
@@ -1396,6 +1441,10 @@ string f = "DENSITY " + density + "\r\n";
                             }
 
                         }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
+                        }
 
                     }
 
@@ -1459,6 +1508,10 @@ string f = "DENSITY " + density + "\r\n";
                             }
 
                         }
+                        else
+                        {
+                            return (responses == "" ? "-1" : responses);
+                        }
 
                     }
 
@@ -1503,10 +1556,9 @@ string f = "DENSITY " + density + "\r\n";
 
         /// <summary>
         /// Reads a file from the public Downloads folder and sends its bytes raw, with no header.
-        /// This suits files that already contain printer commands. OpenOrCreate means a missing
-        /// name creates an empty file, so zero bytes are sent and the method still returns "1". The
-        /// file is read before the connection check, so it is opened or created even when
-        /// disconnected.
+        /// This suits files that already contain printer commands. The file is opened for reading
+        /// only, so a missing name throws FileNotFoundException. The file is read before the
+        /// connection check, so it is opened even when disconnected.
         /// </summary>
         private string sendfile(string filename)
         {
@@ -1514,7 +1566,7 @@ string f = "DENSITY " + density + "\r\n";
 
             var PATH = System.IO.Path.Combine(selectedFilePath1, filename);
 
-            FileStream fs = File.Open(PATH, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = File.Open(PATH, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             // Convert.ToInt32 throws OverflowException for a file over int.MaxValue bytes. Such a
             // file never reaches the socket.
@@ -1554,7 +1606,7 @@ string f = "DENSITY " + density + "\r\n";
             var PATH = System.IO.Path.Combine(selectedFilePath1, filename);
 
 
-            FileStream fs = File.Open(PATH, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = File.Open(PATH, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             int dLen = Convert.ToInt32(fs.Length);
             byte[] msg = br.ReadBytes(dLen);
@@ -1605,7 +1657,7 @@ string f = "DENSITY " + density + "\r\n";
             var PATH = System.IO.Path.Combine(selectedFilePath1, filename);
 
 
-            FileStream fs = File.Open(PATH, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = File.Open(PATH, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             int dLen = Convert.ToInt32(fs.Length);
             byte[] msg = br.ReadBytes(dLen);
@@ -1649,7 +1701,7 @@ string f = "DENSITY " + density + "\r\n";
             var PATH = System.IO.Path.Combine(selectedFilePath1, filename);
 
 
-            FileStream fs = File.Open(PATH, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = File.Open(PATH, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             int dLen = Convert.ToInt32(fs.Length);
             byte[] msg = br.ReadBytes(dLen);
@@ -1694,7 +1746,7 @@ string f = "DENSITY " + density + "\r\n";
             var PATH = System.IO.Path.Combine(selectedFilePath1, filename);
 
 
-            FileStream fs = File.Open(PATH, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = File.Open(PATH, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
             int dLen = Convert.ToInt32(fs.Length);
             byte[] msg = br.ReadBytes(dLen);

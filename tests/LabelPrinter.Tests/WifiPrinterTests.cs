@@ -1,7 +1,10 @@
 /*
  * The jobs of WifiPrinter, the TCP link, against the printer stand-in.
  */
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 using PrinterStub;
 using Xunit;
 
@@ -97,6 +100,18 @@ namespace LabelPrinter.Tests
             Assert.Equal(Serial, wifi.printerserial().Trim());
             Assert.Equal(Serial, wifi.printerserial(100).Trim());
             wifi.closeport();
+
+            // A printer that closes its side of the connection without answering: each query ends with "-1".
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            wifi.openport("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            using Socket closing = listener.AcceptSocket();
+            closing.Shutdown(SocketShutdown.Send);
+            var queries = Task.Run(() => wifi.printercodepage() + wifi.printername() + wifi.printerserial());
+            Assert.True(queries.Wait(10000));
+            Assert.Equal("-1-1-1", queries.Result);
+            wifi.closeport();
+            listener.Stop();
         }
     }
 }
