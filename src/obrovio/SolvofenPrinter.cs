@@ -81,7 +81,7 @@ namespace obrovio
         public const int UsbClassStillImage = 6;
         public const int UsbClassVendorSpec = 255;
         public const int UsbClassVideo = 14;
-        public const int UsbClassWirelessController = 234;
+        public const int UsbClassWirelessController = 224;
         /// <summary>
         /// Endpoint address fields: bit 7 (value 128) gives the direction, so UsbDirIn and
         /// UsbEndpointDirMask share 128, and the low four bits (mask 15) give the endpoint number.
@@ -436,23 +436,23 @@ namespace obrovio
         }
         /// <summary>
         /// One bulk read. conver_to_string becomes the decimal text of the first byte, so 0x40
-        /// gives "64". readBuf is not reset here, so when nothing arrives the first byte is
-        /// whatever an earlier read left.
+        /// gives "64", or "-1" when nothing arrives.
         /// </summary>
         public void receive_thread_single_string()
         {
             strIN.Clear();
-            mUsbConnection.BulkTransfer(usbEndpointIn, readBuf, readBuf.Length, TIMEOUT);
-            conver_to_string = Convert.ToString(readBuf[0]);
+            int rec = mUsbConnection.BulkTransfer(usbEndpointIn, readBuf, readBuf.Length, TIMEOUT);
+            conver_to_string = rec > 0 ? Convert.ToString(readBuf[0]) : "-1";
         }
         /// <summary>
-        /// Same single read, but it keeps the raw first byte in status_byte.
+        /// Same single read, but it keeps the raw first byte in status_byte, or 0xFF when nothing
+        /// arrives.
         /// </summary>
         public void receive_thread_single_byte()
         {
             strIN.Clear();
-            mUsbConnection.BulkTransfer(usbEndpointIn, readBuf, readBuf.Length, TIMEOUT);
-            status_byte = readBuf[0];
+            int rec = mUsbConnection.BulkTransfer(usbEndpointIn, readBuf, readBuf.Length, TIMEOUT);
+            status_byte = rec > 0 ? readBuf[0] : (byte)0xFF;
         }
 
 
@@ -657,8 +657,7 @@ namespace obrovio
         }
         /// <summary>
         /// Sends the status escape sequence and returns the first reply byte as decimal text
-        /// through receive_thread_single_string. readBuf is not cleared first, so a missing reply
-        /// repeats an older first byte.
+        /// through receive_thread_single_string, or "-1" when no reply arrives.
         /// </summary>
         public string printerstatus()
         {
@@ -691,9 +690,9 @@ namespace obrovio
             return conver_to_string;
         }
         /// <summary>
-        /// Returns 0xFF when no connection is open, otherwise the raw first reply byte, so a reply
-        /// byte of 0xFF looks the same as no connection. A late reader leaves the previous
-        /// status_byte in place.
+        /// Returns 0xFF when no connection is open or no reply arrives, otherwise the raw first reply
+        /// byte, so a reply byte of 0xFF looks the same as no connection. A late reader leaves the
+        /// previous status_byte in place.
         /// </summary>
         public byte printerstatus_byte()
         {
@@ -998,8 +997,8 @@ namespace obrovio
 
         /// <summary>
         /// Reads a whole file from the public Downloads directory and writes its bytes to the
-        /// printer unchanged. OpenOrCreate means a missing name creates an empty file there, and
-        /// then zero bytes are sent.
+        /// printer unchanged. The file is opened for reading only, so a missing name throws
+        /// FileNotFoundException.
         /// </summary>
         private string sendfile(string filename)
         {
@@ -1007,7 +1006,7 @@ namespace obrovio
             {
                 return "-1";
             }
-            System.IO.FileStream file_stream_input = System.IO.File.Open(System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
+            System.IO.FileStream file_stream_input = System.IO.File.Open(System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.BinaryReader reader_input = new System.IO.BinaryReader(file_stream_input);
             // Convert.ToInt32 throws OverflowException for a file longer than int.MaxValue bytes.
             int filelength = System.Convert.ToInt32(file_stream_input.Length);
@@ -1029,7 +1028,7 @@ namespace obrovio
             {
                 return "-1";
             }
-            System.IO.FileStream file_stream_input = System.IO.File.Open(System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
+            System.IO.FileStream file_stream_input = System.IO.File.Open(System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.BinaryReader reader_input = new System.IO.BinaryReader(file_stream_input);
             int filelength = System.Convert.ToInt32(file_stream_input.Length);
             byte[] file_byte = reader_input.ReadBytes(filelength);
@@ -1055,7 +1054,7 @@ namespace obrovio
             {
                 return "-1";
             }
-            System.IO.FileStream file_stream_input = System.IO.File.Open(System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
+            System.IO.FileStream file_stream_input = System.IO.File.Open(System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.BinaryReader reader_input = new System.IO.BinaryReader(file_stream_input);
             int filelength = System.Convert.ToInt32(file_stream_input.Length);
             byte[] file_byte = reader_input.ReadBytes(filelength);
@@ -1076,7 +1075,7 @@ namespace obrovio
             {
                 return "-1";
             }
-            System.IO.FileStream file_stream_input = System.IO.File.Open(System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
+            System.IO.FileStream file_stream_input = System.IO.File.Open(System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.BinaryReader reader_input = new System.IO.BinaryReader(file_stream_input);
             int filelength = System.Convert.ToInt32(file_stream_input.Length);
             byte[] file_byte = reader_input.ReadBytes(filelength);
@@ -1098,7 +1097,7 @@ namespace obrovio
             {
                 return "-1";
             }
-            System.IO.FileStream file_stream_input = System.IO.File.Open(System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite);
+            System.IO.FileStream file_stream_input = System.IO.File.Open(System.IO.Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.BinaryReader reader_input = new System.IO.BinaryReader(file_stream_input);
             int filelength = System.Convert.ToInt32(file_stream_input.Length);
             byte[] file_byte = reader_input.ReadBytes(filelength);

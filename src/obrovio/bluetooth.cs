@@ -103,6 +103,8 @@ namespace obrovio
             // Get the BluetoothDevice object 
             try
             {
+                // The socket of an earlier open, connected or not, is closed before it is replaced.
+                btSocket?.Close();
                 btSocket = device.CreateRfcommSocketToServiceRecord(MY_UUID);
             }
             catch (IOException c)
@@ -115,8 +117,8 @@ namespace obrovio
             adapter.CancelDiscovery();
             try
             {
-                // On failure btSocket keeps the unconnected socket, and mmOutStream and mmInStream
-                // keep whatever values an earlier open gave them.
+                // On failure the unconnected socket is closed, and mmOutStream and mmInStream keep
+                // whatever values an earlier open gave them.
                 btSocket.Connect();
 
                 this.mmOutStream = btSocket.OutputStream;
@@ -126,6 +128,7 @@ namespace obrovio
             }
             catch (IOException e)
             {
+                btSocket.Close();
                 return "-1";
             }
         }
@@ -154,6 +157,7 @@ namespace obrovio
             // Get the BluetoothDevice object 
             try
             {
+                btSocket?.Close();
                 btSocket = device.CreateInsecureRfcommSocketToServiceRecord(MY_UUID);
             }
             catch (IOException c)
@@ -173,6 +177,7 @@ namespace obrovio
             }
             catch (IOException e)
             {
+                btSocket.Close();
                 return "-1";
             }
         }
@@ -1667,14 +1672,14 @@ namespace obrovio
 
         /// <summary>
         /// Reads a whole file from the public Downloads directory and writes its bytes unchanged to
-        /// the printer. Because of OpenOrCreate with ReadWrite, a missing name creates an empty
-        /// file there and nothing is sent. The length must fit in an int, or Convert.ToInt32 throws
+        /// the printer. The file is opened for reading only, so a missing name throws
+        /// FileNotFoundException. The length must fit in an int, or Convert.ToInt32 throws
         /// an OverflowException. Only an IOException from the Bluetooth write is caught; errors
         /// from opening the file reach the caller.
         /// </summary>
         private String sendfile(String filename)
         {
-            FileStream fs = System.IO.File.Open(Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = System.IO.File.Open(Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.Open, FileAccess.Read);
 
             BinaryReader br = new BinaryReader(fs);
 
@@ -1704,7 +1709,7 @@ namespace obrovio
         /// </summary>
         private String downloadfile(String filename)
         {
-            FileStream fs = System.IO.File.Open(Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = System.IO.File.Open(Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.Open, FileAccess.Read);
 
             BinaryReader br = new BinaryReader(fs);
 
@@ -1739,7 +1744,7 @@ namespace obrovio
         /// </summary>
         private String downloadpcx(String filename)
         {
-            FileStream fs = System.IO.File.Open(Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = System.IO.File.Open(Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.Open, FileAccess.Read);
 
             BinaryReader br = new BinaryReader(fs);
 
@@ -1770,7 +1775,7 @@ namespace obrovio
         /// </summary>
         private String downloadbmp(String filename)
         {
-            FileStream fs = System.IO.File.Open(Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = System.IO.File.Open(Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.Open, FileAccess.Read);
 
             BinaryReader br = new BinaryReader(fs);
 
@@ -1802,7 +1807,7 @@ namespace obrovio
         /// </summary>
         private String downloadttf(String filename)
         {
-            FileStream fs = System.IO.File.Open(Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            FileStream fs = System.IO.File.Open(Path.Combine(Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath, filename), System.IO.FileMode.Open, FileAccess.Read);
 
             BinaryReader br = new BinaryReader(fs);
 
