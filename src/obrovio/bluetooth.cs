@@ -81,9 +81,7 @@ namespace obrovio
         /// </summary>
         public String openport(String address)
         {
-            BluetoothDevice device = null;
-            BluetoothAdapter adapter = null;
-            adapter = BluetoothAdapter.DefaultAdapter;
+            BluetoothAdapter adapter = BluetoothAdapter.DefaultAdapter;
 
             // A disabled adapter fails at once with -1 and leaves any earlier socket and streams
             // as they were.
@@ -99,7 +97,7 @@ namespace obrovio
 
             // GetRemoteDevice throws for an address that is not in valid Bluetooth address form.
             // Only IOException is caught below, so that exception reaches the caller.
-            device = adapter.GetRemoteDevice(address);
+            BluetoothDevice device = adapter.GetRemoteDevice(address);
             // Get the BluetoothDevice object 
             try
             {
@@ -140,9 +138,7 @@ namespace obrovio
         /// </summary>
         public String openport_without_security(String address)
         {
-            BluetoothDevice device = null;
-            BluetoothAdapter adapter = null;
-            adapter = BluetoothAdapter.DefaultAdapter;
+            BluetoothAdapter adapter = BluetoothAdapter.DefaultAdapter;
             if (adapter.IsEnabled == true)
             {
                 IsConnected = true;
@@ -153,7 +149,7 @@ namespace obrovio
                 return "-1";
             }
 
-            device = adapter.GetRemoteDevice(address);
+            BluetoothDevice device = adapter.GetRemoteDevice(address);
             // Get the BluetoothDevice object 
             try
             {
@@ -272,8 +268,7 @@ namespace obrovio
             {
                 return "-1";
             }
-            byte[] writeBuf = null;
-            writeBuf = System.Text.Encoding.GetEncoding(950).GetBytes(message);
+            byte[] writeBuf = System.Text.Encoding.GetEncoding(950).GetBytes(message);
             try
             {
                 mmOutStream.Write(writeBuf, 0, writeBuf.Length);
@@ -295,8 +290,7 @@ namespace obrovio
             {
                 return "-1";
             }
-            byte[] writeBuf = null;
-            writeBuf = System.Text.Encoding.GetEncoding(936).GetBytes(message);
+            byte[] writeBuf = System.Text.Encoding.GetEncoding(936).GetBytes(message);
             try
             {
                 mmOutStream.Write(writeBuf, 0, writeBuf.Length);
@@ -317,8 +311,7 @@ namespace obrovio
             {
                 return "-1";
             }
-            byte[] writeBuf = null;
-            writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
             try
             {
                 mmOutStream.Write(writeBuf, 0, writeBuf.Length);
@@ -332,7 +325,7 @@ namespace obrovio
 
         /// <summary>
         /// Writes bytes the caller has already built, for binary commands or text encoded
-        /// elsewhere. A null array passes the stream check and then makes writeBuf.Length throw a
+        /// elsewhere. A null array passes the stream check and then makes message.Length throw a
         /// NullReferenceException.
         /// </summary>
         public String sendcommand(byte[] message)
@@ -341,11 +334,9 @@ namespace obrovio
             {
                 return "-1";
             }
-            byte[] writeBuf = null;
-            writeBuf = message;
             try
             {
-                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
+                mmOutStream.Write(message, 0, message.Length);
             }
             catch (IOException e)
             {
@@ -361,7 +352,6 @@ namespace obrovio
         /// </summary>
         public String setup(int width, int height, int speed, int density, int sensor, int sensor_distance,int sensor_offset)
         {
-            string tmpBuf = "";
             string tmpBuf_size = "SIZE " + width + " mm, " + height + " mm";
             string tmpBuf_speed = "SPEED " + speed;
             string tmpBuf_density = "DENSITY " + density;
@@ -377,7 +367,7 @@ namespace obrovio
             // The lines go in the order size, speed, density, sensor. Each value is the int's
             // ToString output with no range check, so the printer receives whatever numbers are
             // passed.
-            tmpBuf = tmpBuf_size + "\r\n" + tmpBuf_speed + "\r\n" + tmpBuf_density + "\r\n" + tmpBuf_sensor + "\r\n";
+            string tmpBuf = tmpBuf_size + "\r\n" + tmpBuf_speed + "\r\n" + tmpBuf_density + "\r\n" + tmpBuf_sensor + "\r\n";
             byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(tmpBuf);
             // The text is encoded before the stream check, so a missing connection still returns
             // -1 without writing anything.
@@ -428,19 +418,18 @@ namespace obrovio
         /// </summary>
         public String barcode(int x, int y, String type, int height, int human_readable,int rotation, int narrow, int wide, String word)
         {
-            string tmpBuf = "";
             string tmpBuf_append = "BARCODE ";
             string tmpBuf_x_y = x.ToString() + "," + y.ToString();
             string tmpBuf_type = "\"" + type + "\"";
-            string tmpBuf_height = (height.ToString()) ?? "";
-            string tmpBuf_human_readable = (human_readable.ToString()) ?? "";
-            string tmpBuf_rotation = (rotation.ToString()) ?? "";
-            string tmpBuf_narrow = (narrow.ToString()) ?? "";
-            string tmpBuf_wide = (wide.ToString()) ?? "";
+            string tmpBuf_height = height.ToString();
+            string tmpBuf_human_readable = human_readable.ToString();
+            string tmpBuf_rotation = rotation.ToString();
+            string tmpBuf_narrow = narrow.ToString();
+            string tmpBuf_wide = wide.ToString();
             string tmpBuf_word = "\"" + word + "\"";
             // After the x,y pair, which uses a bare comma, fields are joined with a space before
             // each comma. The word is inserted between the quotes exactly as given.
-            tmpBuf = tmpBuf_append + tmpBuf_x_y + " ," + tmpBuf_type + " ," + tmpBuf_height + " ," + tmpBuf_human_readable + " ," + tmpBuf_rotation +
+            string tmpBuf = tmpBuf_append + tmpBuf_x_y + " ," + tmpBuf_type + " ," + tmpBuf_height + " ," + tmpBuf_human_readable + " ," + tmpBuf_rotation +
                      " ," + tmpBuf_narrow + " ," + tmpBuf_wide + " ," + tmpBuf_word + "\r\n";
             byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(tmpBuf);
 
@@ -467,15 +456,14 @@ namespace obrovio
         /// </summary>
         public String printerfont(int x, int y, String size, int rotation, int x_multiplication,int y_multiplication, String word)
         {
-            string tmpBuf = "";
             string tmpBuf_append = "TEXT ";
             string tmpBuf_x_y = x.ToString() + "," + y.ToString();
             string tmpBuf_size = "\"" + size + "\"";
-            string tmpBuf_rotation = (rotation.ToString()) ?? "";
-            string tmpBuf_x_multiplication = (x_multiplication.ToString()) ?? "";
-            string tmpBuf_y_multiplication = (y_multiplication.ToString()) ?? "";
+            string tmpBuf_rotation = rotation.ToString();
+            string tmpBuf_x_multiplication = x_multiplication.ToString();
+            string tmpBuf_y_multiplication = y_multiplication.ToString();
             string tmpBuf_word = "\"" + word + "\"";
-            tmpBuf = tmpBuf_append + tmpBuf_x_y  + " ," + tmpBuf_size + " ," + tmpBuf_rotation + 
+            string tmpBuf = tmpBuf_append + tmpBuf_x_y  + " ," + tmpBuf_size + " ," + tmpBuf_rotation + 
                      " ," + tmpBuf_x_multiplication + " ," + tmpBuf_y_multiplication + " ," + tmpBuf_word + "\r\n";
             byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(tmpBuf);
 
@@ -500,8 +488,7 @@ namespace obrovio
         /// </summary>
         public String printlabel(int quantity, int copy)
         {
-            string tmpBuf = "";
-            tmpBuf = "PRINT " + quantity + ", " + copy + "\r\n";
+            string tmpBuf = "PRINT " + quantity + ", " + copy + "\r\n";
             byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(tmpBuf);
 
             if ((mmOutStream == null) || (mmInStream == null))
@@ -524,8 +511,7 @@ namespace obrovio
         /// </summary>
         public String formfeed()
         {
-            string tmpBuf = "";
-            tmpBuf = "FORMFEED\r\n";
+            string tmpBuf = "FORMFEED\r\n";
             byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(tmpBuf);
 
             if ((mmOutStream == null) || (mmInStream == null))
@@ -548,8 +534,7 @@ namespace obrovio
         /// </summary>
         public String nobackfeed()
         {
-            string tmpBuf = "";
-            tmpBuf = "SET TEAR OFF\r\n";
+            string tmpBuf = "SET TEAR OFF\r\n";
             byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(tmpBuf);
 
             if ((mmOutStream == null) || (mmInStream == null))
@@ -583,11 +568,9 @@ namespace obrovio
         /// </summary>
         public String printername()
         {
-            string aa = "~!T";
-            byte[] re = new byte[8];
-            byte[] bb = System.Text.Encoding.UTF8.GetBytes(aa);
+            string message = "~!T";
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -595,7 +578,7 @@ namespace obrovio
             }
             try
             {
-                mmOutStream.Write(bb, 0, bb.Length);
+                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
             }
             catch (IOException e)
             {
@@ -607,7 +590,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(1000);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -624,11 +607,9 @@ namespace obrovio
         /// </summary>
         public String printername(int delay)
         {
-            string aa = "~!T";
-            byte[] re = new byte[8];
-            byte[] bb = System.Text.Encoding.UTF8.GetBytes(aa);
+            string message = "~!T";
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -636,7 +617,7 @@ namespace obrovio
             }
             try
             {
-                mmOutStream.Write(bb, 0, bb.Length);
+                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
             }
             catch (IOException e)
             {
@@ -645,7 +626,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(delay);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -661,11 +642,9 @@ namespace obrovio
         /// </summary>
         public String printermemory()
         {
-            string aa = "~!A";
-            byte[] re = new byte[8];
-            byte[] bb = System.Text.Encoding.UTF8.GetBytes(aa);
+            string message = "~!A";
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -673,7 +652,7 @@ namespace obrovio
             }
             try
             {
-                mmOutStream.Write(bb, 0, bb.Length);
+                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
             }
             catch (IOException e)
             {
@@ -683,7 +662,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(1000);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -697,11 +676,9 @@ namespace obrovio
         /// </summary>
         public String printermemory(int delay)
         {
-            string aa = "~!A";
-            byte[] re = new byte[8];
-            byte[] bb = System.Text.Encoding.UTF8.GetBytes(aa);
+            string message = "~!A";
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -709,7 +686,7 @@ namespace obrovio
             }
             try
             {
-                mmOutStream.Write(bb, 0, bb.Length);
+                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
             }
             catch (IOException e)
             {
@@ -718,7 +695,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(delay);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -735,11 +712,9 @@ namespace obrovio
         /// </summary>
         public String printermileage()
         {
-            string aa = "~!@";
-            byte[] re = new byte[8];
-            byte[] bb = System.Text.Encoding.UTF8.GetBytes(aa);
+            string message = "~!@";
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -747,7 +722,7 @@ namespace obrovio
             }
             try
             {
-                mmOutStream.Write(bb, 0, bb.Length);
+                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
             }
             catch (IOException e)
             {
@@ -756,7 +731,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(1000);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -770,11 +745,9 @@ namespace obrovio
         /// </summary>
         public String printermileage(int delay)
         {
-            string aa = "~!@";
-            byte[] re = new byte[8];
-            byte[] bb = System.Text.Encoding.UTF8.GetBytes(aa);
+            string message = "~!@";
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -782,7 +755,7 @@ namespace obrovio
             }
             try
             {
-                mmOutStream.Write(bb, 0, bb.Length);
+                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
             }
             catch (IOException e)
             {
@@ -791,7 +764,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(delay);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -806,11 +779,9 @@ namespace obrovio
         /// </summary>
         public String printercodepage()
         {
-            string aa = "~!I";
-            byte[] re = new byte[8];
-            byte[] bb = System.Text.Encoding.UTF8.GetBytes(aa);
+            string message = "~!I";
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -818,7 +789,7 @@ namespace obrovio
             }
             try
             {
-                mmOutStream.Write(bb, 0, bb.Length);
+                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
             }
             catch (IOException e)
             {
@@ -827,7 +798,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(1000);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -841,11 +812,9 @@ namespace obrovio
         /// </summary>
         public String printercodepage(int delay)
         {
-            string aa = "~!I";
-            byte[] re = new byte[8];
-            byte[] bb = System.Text.Encoding.UTF8.GetBytes(aa);
+            string message = "~!I";
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
 
             if ((mmOutStream == null) || (mmInStream == null))
@@ -855,7 +824,7 @@ namespace obrovio
             }
             try
             {
-                mmOutStream.Write(bb, 0, bb.Length);
+                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
             }
             catch (IOException e)
             {
@@ -865,7 +834,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(delay);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -880,12 +849,10 @@ namespace obrovio
         /// </summary>
         public String printerfile()
         {
-            string aa = "~!F";
-            byte[] re = new byte[8];
-            byte[] bb = System.Text.Encoding.UTF8.GetBytes(aa);
+            string message = "~!F";
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
 
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -893,7 +860,7 @@ namespace obrovio
             }
             try
             {
-                mmOutStream.Write(bb, 0, bb.Length);
+                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
             }
             catch (IOException e)
             {
@@ -903,7 +870,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(1000);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -919,11 +886,9 @@ namespace obrovio
         /// </summary>
         public String printerfile(int delay)
         {
-            string aa = "~!F";
-            byte[] re = new byte[8];
-            byte[] bb = System.Text.Encoding.UTF8.GetBytes(aa);
+            string message = "~!F";
+            byte[] writeBuf = System.Text.Encoding.UTF8.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -931,7 +896,7 @@ namespace obrovio
             }
             try
             {
-                mmOutStream.Write(bb, 0, bb.Length);
+                mmOutStream.Write(writeBuf, 0, writeBuf.Length);
             }
             catch (IOException e)
             {
@@ -941,7 +906,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(delay);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -961,7 +926,6 @@ namespace obrovio
             String message = "OUT _SERIAL$\r\n";
             byte[] writeBuf = System.Text.Encoding.ASCII.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -980,7 +944,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(1000);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -1000,7 +964,6 @@ namespace obrovio
             String message = "OUT _SERIAL$\r\n";
             byte[] writeBuf = System.Text.Encoding.ASCII.GetBytes(message);
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -1018,7 +981,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(delay);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -1035,7 +998,7 @@ namespace obrovio
         public String restart()
         {
 
-            byte[] writeBuf = { (byte)0x1B, (byte)0x21, (byte)0x52 };
+            byte[] writeBuf = { 0x1B, 0x21, 0x52 };
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -1060,8 +1023,7 @@ namespace obrovio
         public String printerstatus()
         {
 
-            byte[] writeBuf = { (byte)0x1B, (byte)0x21, (byte)0x3F };
-            int bytes = 0;
+            byte[] writeBuf = { 0x1B, 0x21, 0x3F };
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -1081,7 +1043,7 @@ namespace obrovio
             {
                 // readBuf is not replaced first, so readBuf[0] holds this reply's first byte only
                 // when Read delivers at least one byte.
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -1099,9 +1061,8 @@ namespace obrovio
         public String printerstatus(int timeout)
         {
 
-            byte[] writeBuf = { (byte)0x1B, (byte)0x21, (byte)0x3F };
+            byte[] writeBuf = { 0x1B, 0x21, 0x3F };
 
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -1119,7 +1080,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(timeout);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -1138,8 +1099,7 @@ namespace obrovio
         public byte printerstatus_byte()
         {
 
-            byte[] writeBuf = { (byte)0x1B, (byte)0x21, (byte)0x3F };
-            int bytes = 0;
+            byte[] writeBuf = { 0x1B, 0x21, 0x3F };
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -1157,7 +1117,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(1000);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -1176,9 +1136,8 @@ namespace obrovio
         public byte printerstatus_byte(int timeout)
         {
 
-            byte[] writeBuf = { (byte)0x1B, (byte)0x21, (byte)0x3F };
+            byte[] writeBuf = { 0x1B, 0x21, 0x3F };
 
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -1196,7 +1155,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(timeout);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -1215,10 +1174,9 @@ namespace obrovio
         private String queryprinter()
         {
 
-            byte[] writeBuf = { (byte)0x1B, (byte)0x21, (byte)0x3F };
+            byte[] writeBuf = { 0x1B, 0x21, 0x3F };
             String result = "";
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -1236,7 +1194,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(1000);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -1288,10 +1246,9 @@ namespace obrovio
 
             String result = "";
 
-            byte[] writeBuf = { (byte)0x1B, (byte)0x21, (byte)0x3F };
+            byte[] writeBuf = { 0x1B, 0x21, 0x3F };
 
             readBuf = new byte[1024];
-            int bytes = 0;
 
             if ((mmOutStream == null) || (mmInStream == null))
             {
@@ -1310,7 +1267,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(delay);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -1366,17 +1323,16 @@ namespace obrovio
                 return "-1";
             }
 
-            byte[] writeBuf = { (byte)0x1B, (byte)0x21, (byte)0x53 };
+            byte[] writeBuf = { 0x1B, 0x21, 0x53 };
             readBuf = new byte[1024];
             // The name query finishes its own write, pause and read, and replaces readBuf again,
             // before the status request goes out. Its reply is therefore consumed before the
             // status reply is read.
-            string aa = printername(250);
-            int bytes = 0;
+            string name = printername(250);
 
             // An empty name means nothing useful came back, so the printer is treated as
             // unreachable and -1 is returned.
-            if (aa == "")
+            if (name == "")
             {
                 return "-1";
             }
@@ -1392,7 +1348,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(300);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -1531,11 +1487,10 @@ namespace obrovio
             {
                 return "-1";
             }
-            byte[] writeBuf = { (byte)0x1B, (byte)0x21, (byte)0x53 };
+            byte[] writeBuf = { 0x1B, 0x21, 0x53 };
             readBuf = new byte[1024];
-            String aa = printername(250);
-            int bytes = 0;
-            if (aa == "")
+            String name = printername(250);
+            if (name == "")
             {
                 return "-1";
             }
@@ -1551,7 +1506,7 @@ namespace obrovio
             System.Threading.Thread.Sleep(delay);
             try
             {
-                mmInStream.Read(readBuf, bytes, buffer.Length);
+                mmInStream.Read(readBuf, 0, buffer.Length);
             }
             catch (IOException e)
             {
@@ -1719,7 +1674,7 @@ namespace obrovio
             // The count in the header is data.Length, the number of bytes actually read, so it
             // always equals the size of the data written after it.
             String head = "DOWNLOAD F,\"" + filename + "\"," + data.Length + ",";
-            byte[] head2 = System.Text.Encoding.Default.GetBytes(head);
+            byte[] headBuf = System.Text.Encoding.Default.GetBytes(head);
 
             br.Close();
             fs.Close();
@@ -1728,7 +1683,7 @@ namespace obrovio
             {
                 // The header and data go out as two writes in this order. If the second write
                 // throws, -1 is returned after the header has already been sent.
-                mmOutStream.Write(head2, 0, head2.Length);
+                mmOutStream.Write(headBuf, 0, headBuf.Length);
                 mmOutStream.Write(data, 0, data.Length);
             }
             catch (IOException e)
@@ -1752,14 +1707,14 @@ namespace obrovio
             byte[] data = br.ReadBytes(len);
 
             String head = "DOWNLOAD F,\"" + filename + "\"," + data.Length + ",";
-            byte[] head2 = System.Text.Encoding.Default.GetBytes(head);
+            byte[] headBuf = System.Text.Encoding.Default.GetBytes(head);
 
             br.Close();
             fs.Close();
 
             try
             {
-                mmOutStream.Write(head2, 0, head2.Length);
+                mmOutStream.Write(headBuf, 0, headBuf.Length);
                 mmOutStream.Write(data, 0, data.Length);
             }
             catch (IOException e)
@@ -1783,14 +1738,14 @@ namespace obrovio
             byte[] data = br.ReadBytes(len);
 
             String head = "DOWNLOAD F,\"" + filename + "\"," + data.Length + ",";
-            byte[] head2 = System.Text.Encoding.Default.GetBytes(head);
+            byte[] headBuf = System.Text.Encoding.Default.GetBytes(head);
 
             br.Close();
             fs.Close();
 
             try
             {
-                mmOutStream.Write(head2, 0, head2.Length);
+                mmOutStream.Write(headBuf, 0, headBuf.Length);
                 mmOutStream.Write(data, 0, data.Length);
             }
             catch (IOException e)
@@ -1815,14 +1770,14 @@ namespace obrovio
             byte[] data = br.ReadBytes(len);
 
             String head = "DOWNLOAD F,\"" + filename + "\"," + data.Length + ",";
-            byte[] head2 = System.Text.Encoding.Default.GetBytes(head);
+            byte[] headBuf = System.Text.Encoding.Default.GetBytes(head);
 
             br.Close();
             fs.Close();
 
             try
             {
-                mmOutStream.Write(head2, 0, head2.Length);
+                mmOutStream.Write(headBuf, 0, headBuf.Length);
                 mmOutStream.Write(data, 0, data.Length);
             }
             catch (IOException e)
