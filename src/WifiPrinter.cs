@@ -212,8 +212,7 @@ using System.Net.Sockets;
 
             if (tempSocket.Connected)
             {
-                Byte[] sByte = null;
-                sByte = System.Text.Encoding.GetEncoding(950).GetBytes(command);
+                byte[] sByte = System.Text.Encoding.GetEncoding(950).GetBytes(command);
                 tempSocket.Send(sByte, sByte.Length, SocketFlags.None);
                 return ("1");
             }
@@ -234,8 +233,7 @@ using System.Net.Sockets;
 
             if (tempSocket.Connected)
             {
-                Byte[] sByte = null;
-                sByte = System.Text.Encoding.GetEncoding(936).GetBytes(command);
+                byte[] sByte = System.Text.Encoding.GetEncoding(936).GetBytes(command);
                 tempSocket.Send(sByte, sByte.Length, SocketFlags.None);
                 return ("1");
             }
@@ -255,8 +253,7 @@ using System.Net.Sockets;
 
             if (tempSocket.Connected)
             {
-                Byte[] sByte = null;
-                sByte = System.Text.Encoding.UTF8.GetBytes(command);
+                byte[] sByte = System.Text.Encoding.UTF8.GetBytes(command);
                 tempSocket.Send(sByte, sByte.Length, SocketFlags.None);
 
                 return ("1");
@@ -751,7 +748,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             // The 5 ms Poll is the only thing that ends a successful read. A reply
                             // that pauses longer than 5 ms between chunks is cut off at that
                             // point, and its remainder is left on the socket for the next read.
@@ -826,7 +823,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -893,7 +890,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -961,7 +958,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -1029,7 +1026,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -1096,7 +1093,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -1161,7 +1158,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -1229,7 +1226,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -1298,7 +1295,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -1365,7 +1362,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -1434,7 +1431,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -1501,7 +1498,7 @@ string f = "DENSITY " + density + "\r\n";
                         datasize = tempSocket.Receive(byteBuffer, byteBuffer.Length, SocketFlags.None);
                         if (datasize > 0)
                         {
-                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize); ;
+                            responses += System.Text.Encoding.ASCII.GetString(byteBuffer, 0, datasize);
                             if (!tempSocket.Poll(5000, System.Net.Sockets.SelectMode.SelectRead))
                             {
                                 break;
@@ -1562,9 +1559,9 @@ string f = "DENSITY " + density + "\r\n";
         /// </summary>
         private string sendfile(string filename)
         {
-            string selectedFilePath1 = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
+            string downloadsPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
 
-            var PATH = System.IO.Path.Combine(selectedFilePath1, filename);
+            var PATH = System.IO.Path.Combine(downloadsPath, filename);
 
             FileStream fs = File.Open(PATH, FileMode.Open, FileAccess.Read);
             BinaryReader br = new BinaryReader(fs);
@@ -1601,9 +1598,9 @@ string f = "DENSITY " + density + "\r\n";
         private string downloadfile(string filename)
         {
 
-            string selectedFilePath1 = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
+            string downloadsPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
 
-            var PATH = System.IO.Path.Combine(selectedFilePath1, filename);
+            var PATH = System.IO.Path.Combine(downloadsPath, filename);
 
 
             FileStream fs = File.Open(PATH, FileMode.Open, FileAccess.Read);
@@ -1614,11 +1611,11 @@ string f = "DENSITY " + density + "\r\n";
 
             // msg.Length is used rather than fs.Length, so the announced size always matches the
             // number of bytes actually sent after it.
-            string label_information = "DOWNLOAD F,\"" + filename + "\"," + msg.Length + ",";
+            string header = "DOWNLOAD F,\"" + filename + "\"," + msg.Length + ",";
             // Unlike the other commands, this header is encoded with Encoding.Default rather than
             // ASCII. A non-ASCII filename therefore reaches the printer in the platform's default
             // encoding.
-            byte[] server_return_9 = System.Text.Encoding.Default.GetBytes(label_information);
+            byte[] header_byte = System.Text.Encoding.Default.GetBytes(header);
 
             br.Close();
             fs.Close();
@@ -1627,7 +1624,7 @@ string f = "DENSITY " + density + "\r\n";
             {
                 // The header and the data must go out in this order and back to back. Any other
                 // command sent between them would be counted as file content.
-                tempSocket.Send(server_return_9, server_return_9.Length, SocketFlags.None);
+                tempSocket.Send(header_byte, header_byte.Length, SocketFlags.None);
 
                 tempSocket.Send(msg, msg.Length, SocketFlags.None);
 
@@ -1652,9 +1649,9 @@ string f = "DENSITY " + density + "\r\n";
         private string downloadpcx(string filename)
         {
 
-            string selectedFilePath1 = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
+            string downloadsPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
 
-            var PATH = System.IO.Path.Combine(selectedFilePath1, filename);
+            var PATH = System.IO.Path.Combine(downloadsPath, filename);
 
 
             FileStream fs = File.Open(PATH, FileMode.Open, FileAccess.Read);
@@ -1663,15 +1660,15 @@ string f = "DENSITY " + density + "\r\n";
             byte[] msg = br.ReadBytes(dLen);
 
 
-            string label_information = "DOWNLOAD F,\"" + filename + "\"," + msg.Length + ",";
-            byte[] server_return_9 = System.Text.Encoding.Default.GetBytes(label_information);
+            string header = "DOWNLOAD F,\"" + filename + "\"," + msg.Length + ",";
+            byte[] header_byte = System.Text.Encoding.Default.GetBytes(header);
 
             br.Close();
             fs.Close();
 
             if (tempSocket.Connected)
             {
-                tempSocket.Send(server_return_9, server_return_9.Length, SocketFlags.None);
+                tempSocket.Send(header_byte, header_byte.Length, SocketFlags.None);
 
                 tempSocket.Send(msg, msg.Length, SocketFlags.None);
 
@@ -1696,9 +1693,9 @@ string f = "DENSITY " + density + "\r\n";
         private string downloadbmp(string filename)
         {
 
-            string selectedFilePath1 = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
+            string downloadsPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
 
-            var PATH = System.IO.Path.Combine(selectedFilePath1, filename);
+            var PATH = System.IO.Path.Combine(downloadsPath, filename);
 
 
             FileStream fs = File.Open(PATH, FileMode.Open, FileAccess.Read);
@@ -1707,15 +1704,15 @@ string f = "DENSITY " + density + "\r\n";
             byte[] msg = br.ReadBytes(dLen);
 
 
-            string label_information = "DOWNLOAD F,\"" + filename + "\"," + msg.Length + ",";
-            byte[] server_return_9 = System.Text.Encoding.Default.GetBytes(label_information);
+            string header = "DOWNLOAD F,\"" + filename + "\"," + msg.Length + ",";
+            byte[] header_byte = System.Text.Encoding.Default.GetBytes(header);
 
             br.Close();
             fs.Close();
 
             if (tempSocket.Connected)
             {
-                tempSocket.Send(server_return_9, server_return_9.Length, SocketFlags.None);
+                tempSocket.Send(header_byte, header_byte.Length, SocketFlags.None);
 
                 tempSocket.Send(msg, msg.Length, SocketFlags.None);
 
@@ -1741,9 +1738,9 @@ string f = "DENSITY " + density + "\r\n";
         private string downloadttf(string filename)
         {
 
-            string selectedFilePath1 = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
+            string downloadsPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDownloads).AbsolutePath;
 
-            var PATH = System.IO.Path.Combine(selectedFilePath1, filename);
+            var PATH = System.IO.Path.Combine(downloadsPath, filename);
 
 
             FileStream fs = File.Open(PATH, FileMode.Open, FileAccess.Read);
@@ -1751,15 +1748,15 @@ string f = "DENSITY " + density + "\r\n";
             int dLen = Convert.ToInt32(fs.Length);
             byte[] msg = br.ReadBytes(dLen);
 
-            string label_information = "DOWNLOAD F,\"" + filename + "\"," + msg.Length + ",";
-            byte[] server_return_9 = System.Text.Encoding.Default.GetBytes(label_information);
+            string header = "DOWNLOAD F,\"" + filename + "\"," + msg.Length + ",";
+            byte[] header_byte = System.Text.Encoding.Default.GetBytes(header);
 
             br.Close();
             fs.Close();
 
             if (tempSocket.Connected)
             {
-                tempSocket.Send(server_return_9, server_return_9.Length, SocketFlags.None);
+                tempSocket.Send(header_byte, header_byte.Length, SocketFlags.None);
 
                 tempSocket.Send(msg, msg.Length, SocketFlags.None);
 
