@@ -107,7 +107,7 @@ namespace obrovio
         /// keeps the previous reply until a reader finishes, so a late reader leaves the caller
         /// with older text.
         /// </summary>
-        private static string conver_to_string = "";
+        private static string reply_string = "";
         /// <summary>
         /// Last status name decoded by status(). It starts empty and is only overwritten when a
         /// known frame matches.
@@ -127,7 +127,7 @@ namespace obrovio
         private string commandline="";
         /// <summary>
         /// Collects reply bytes as chars inside receive_thread before they are copied to the static
-        /// conver_to_string.
+        /// reply_string.
         /// </summary>
         System.Text.StringBuilder strIN = new System.Text.StringBuilder();
 
@@ -144,7 +144,6 @@ namespace obrovio
            
             if (mUsbManager.HasPermission(mUsbDevice))
             {
-                mUsbDevice.GetInterface(0);
                 mUsbIntf = mUsbDevice.GetInterface(0);
                 // Endpoint 0 becomes the write endpoint whatever its direction.
                 mUsbendpoint = mUsbIntf.GetEndpoint(0);
@@ -247,8 +246,7 @@ namespace obrovio
         //SendCommand Big5
         public void sendcommandBig5(string command)
         {
-            byte[] srt = null;
-            srt = System.Text.Encoding.GetEncoding(950).GetBytes(command);
+            byte[] srt = System.Text.Encoding.GetEncoding(950).GetBytes(command);
             Thread send_thread = new Thread(send_thread_byte);
             send_thread.Start(srt);
             Thread.Sleep(100);
@@ -256,8 +254,7 @@ namespace obrovio
         //SendCommand UTF-8
         public void sendcommandUTF8(string command)
         {
-            byte[] srt = null;
-            srt = System.Text.Encoding.UTF8.GetBytes(command);
+            byte[] srt = System.Text.Encoding.UTF8.GetBytes(command);
             Thread send_thread = new Thread(send_thread_byte);
             send_thread.Start(srt);
             Thread.Sleep(100);
@@ -265,8 +262,7 @@ namespace obrovio
         //SendCommand GB2312
         public void sendcommandGB2312(string command)
         {
-            byte[] srt = null;
-            srt = System.Text.Encoding.GetEncoding(936).GetBytes(command);
+            byte[] srt = System.Text.Encoding.GetEncoding(936).GetBytes(command);
             Thread send_thread = new Thread(send_thread_byte);
             send_thread.Start(srt);
             Thread.Sleep(100);
@@ -275,9 +271,8 @@ namespace obrovio
         //SETUP
         public string setup(int width, int height, int speed, int density, int sensor, int sensor_distance, int sensor_offset)
         {
-            string note = "";
             //0:Gap sensor 1:Black mark sensor -1:no sensor
-            note = "SIZE " + width + " mm, " + height + " mm" + "\r\n" + "SPEED " + speed + "\r\n" + "DENSITY " + density + "\r\n";
+            string note = "SIZE " + width + " mm, " + height + " mm" + "\r\n" + "SPEED " + speed + "\r\n" + "DENSITY " + density + "\r\n";
             if (sensor == 0)
             {
                 note += "GAP " + sensor_distance + " mm, " + sensor_offset + " mm" + "\r\n";
@@ -308,8 +303,7 @@ namespace obrovio
         //CLEAR BUFFER
         public string clearbuffer()
         {
-            string note = "";
-            note = "CLS" + "\r\n";
+            string note = "CLS" + "\r\n";
             byte[] barray = System.Text.Encoding.UTF8.GetBytes(note);
             if (mUsbConnection == null)
             {
@@ -325,8 +319,7 @@ namespace obrovio
         //BARCODE
         public string barcode(int x, int y, string type, int height, int human_readable, int rotation, int narrow, int wide, string word)
         {
-            string note = "";
-            note = "BARCODE " + x + "," + y + " ," + "\"" + type + "\"" + " ," + height + " ," + human_readable + " ," + rotation + " ," + narrow + " ," + wide + " ," + "\"" + word + "\"" + "\r\n";
+            string note = "BARCODE " + x + "," + y + " ," + "\"" + type + "\"" + " ," + height + " ," + human_readable + " ," + rotation + " ," + narrow + " ," + wide + " ," + "\"" + word + "\"" + "\r\n";
             byte[] barray = System.Text.Encoding.UTF8.GetBytes(note);
             if (mUsbConnection == null)
             {
@@ -345,8 +338,7 @@ namespace obrovio
         /// </summary>
         public string printerfont(int x, int y, string size, int rotation, int x_multiplication, int y_multiplication, string word)
         {
-            string note = "";
-            note = "TEXT " + x + "," + y + " ," + "\"" + size + "\"" + " ," + rotation + " ," + x_multiplication + " ," + y_multiplication + " ," + "\"" + word + "\"" + "\r\n";
+            string note = "TEXT " + x + "," + y + " ," + "\"" + size + "\"" + " ," + rotation + " ," + x_multiplication + " ," + y_multiplication + " ," + "\"" + word + "\"" + "\r\n";
             byte[] barray = System.Text.Encoding.UTF8.GetBytes(note);
             if (mUsbConnection == null)
             {
@@ -360,8 +352,7 @@ namespace obrovio
         /// </summary>
         public string printlabel(int quantity, int copy)
         {
-            string note = "";
-            note = "PRINT " + quantity + ", " + copy + "\r\n";
+            string note = "PRINT " + quantity + ", " + copy + "\r\n";
             byte[] barray = System.Text.Encoding.UTF8.GetBytes(note);
             if (mUsbConnection == null)
             {
@@ -378,8 +369,7 @@ namespace obrovio
         /// </summary>
         public string formfeed()
         {
-            string note = "";
-            note = "FORMFEED" + "\r\n";
+            string note = "FORMFEED" + "\r\n";
             byte[] barray = System.Text.Encoding.UTF8.GetBytes(note);
             if (mUsbConnection == null)
             {
@@ -396,8 +386,7 @@ namespace obrovio
         /// </summary>
         public string nobackfeed()
         {
-            string note = "";
-            note = "SET TEAR OFF" + "\r\n";
+            string note = "SET TEAR OFF" + "\r\n";
             byte[] barray = System.Text.Encoding.UTF8.GetBytes(note);
             if (mUsbConnection == null)
             {
@@ -414,7 +403,7 @@ namespace obrovio
         /// Reads a reply of any length. It repeats bulk reads of up to 1024 bytes until a read
         /// returns 0 or less, which also happens when TIMEOUT passes with no data. Each byte
         /// becomes a char of the same numeric value; for example, 0x41 gives 'A'. The text reaches
-        /// conver_to_string only when the loop has ended.
+        /// reply_string only when the loop has ended.
         /// </summary>
         public void receive_thread()
         {
@@ -432,17 +421,17 @@ namespace obrovio
                     strIN.Append((char)readBuf[i]);
                 }
             }
-            conver_to_string = strIN.ToString();
+            reply_string = strIN.ToString();
         }
         /// <summary>
-        /// One bulk read. conver_to_string becomes the decimal text of the first byte, so 0x40
+        /// One bulk read. reply_string becomes the decimal text of the first byte, so 0x40
         /// gives "64", or "-1" when nothing arrives.
         /// </summary>
         public void receive_thread_single_string()
         {
             strIN.Clear();
             int rec = mUsbConnection.BulkTransfer(usbEndpointIn, readBuf, readBuf.Length, TIMEOUT);
-            conver_to_string = rec > 0 ? Convert.ToString(readBuf[0]) : "-1";
+            reply_string = rec > 0 ? Convert.ToString(readBuf[0]) : "-1";
         }
         /// <summary>
         /// Same single read, but it keeps the raw first byte in status_byte, or 0xFF when nothing
@@ -469,7 +458,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(500);
-            return conver_to_string;
+            return reply_string;
         }
         //"~!I".
         public string printercodepage(int timeout)
@@ -484,7 +473,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(timeout);
-            return conver_to_string;
+            return reply_string;
         }
         //"~!T".
         public string printername()
@@ -499,7 +488,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(500);
-            return conver_to_string;
+            return reply_string;
         }
         //"~!T".
         public string printername(int timeout)
@@ -514,7 +503,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(timeout);
-            return conver_to_string;
+            return reply_string;
         }
         //"~!A".
         public string printermemory()
@@ -529,7 +518,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(500);
-            return conver_to_string;
+            return reply_string;
         }
         //"~!A".
         public string printermemory(int timeout)
@@ -545,7 +534,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(timeout);
-            return conver_to_string;
+            return reply_string;
         }
         //"~!@".
         public string printermileage()
@@ -560,7 +549,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(500);
-            return conver_to_string;
+            return reply_string;
         }
         //"~!@".
         public string printermileage(int timeout)
@@ -575,7 +564,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(timeout);
-            return conver_to_string;
+            return reply_string;
         }
         //"~!F"
         public string printerfile()
@@ -590,7 +579,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(500);
-            return conver_to_string;
+            return reply_string;
         }
         //"~!F"
         public string printerfile(int timeout)
@@ -605,7 +594,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(timeout);
-            return conver_to_string;
+            return reply_string;
         }
         /// <summary>
         /// Unlike the ~! queries, this one is a text line ending in CR LF. It is ASCII-encoded and
@@ -623,7 +612,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(500);
-            return conver_to_string;
+            return reply_string;
         }
         /// <summary>
         /// Same as printerserial, but the caller sets the wait.
@@ -640,7 +629,7 @@ namespace obrovio
             Thread thread = new Thread(receive_thread);
             thread.Start();
             Thread.Sleep(timeout);
-            return conver_to_string;
+            return reply_string;
         }
         /// <summary>
         /// Writes a three-byte escape sequence and returns "1" without reading a reply.
@@ -670,10 +659,10 @@ namespace obrovio
             Thread thread = new Thread(receive_thread_single_string);
             thread.Start();
             Thread.Sleep(500);
-            return conver_to_string;
+            return reply_string;
         }
         /// <summary>
-        /// Same as printerstatus, but the caller sets the wait before conver_to_string is read.
+        /// Same as printerstatus, but the caller sets the wait before reply_string is read.
         /// </summary>
         public string printerstatus(int timeout)
         {
@@ -687,7 +676,7 @@ namespace obrovio
             thread.Start();
             Thread.Sleep(timeout);
 
-            return conver_to_string;
+            return reply_string;
         }
         /// <summary>
         /// Returns 0xFF when no connection is open or no reply arrives, otherwise the raw first reply
@@ -728,7 +717,7 @@ namespace obrovio
         /// <summary>
         /// Sends ESC ! S (0x1b 0x21 0x53), whose reply is the status frame, and reads it with the
         /// full receive_thread loop, then after 500 ms inspects readBuf directly instead of
-        /// conver_to_string. Only a six-byte frame with
+        /// reply_string. Only a six-byte frame with
         /// 0x02 at index 0 and 0x03 at index 5 is decoded. Otherwise, or when no pattern matches,
         /// the previous status_string comes back unchanged.
         /// </summary>
